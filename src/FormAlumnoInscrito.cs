@@ -2314,6 +2314,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 
 			if (!CONSTANCIA_CONTABILIZADA && NO_RECIBO!="~")
 			{
+				insertaNumeroDeReciboDePago();
 			};
 		}
 
