@@ -2109,6 +2109,9 @@ namespace Constancias_SIAE_AlumnoInscrito
 		{
 			if (OPCION_CONSTANCIA.resumen_materias_cursadas)
 			{
+				// Clears the " " defaults so each column starts with real data.
+				PER_MAT_CUR=TOT_MAT_CUR=APR_MAT_CUR=REP_MAT_CUR="";
+
 				// Periods are listed in the text order of cycle key, then period code.
 				string txt_consulta=
 					" SELECT " +

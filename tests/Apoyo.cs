@@ -39,11 +39,20 @@ namespace Constancias_SIAE_AlumnoInscrito.Tests
 		public List<string> Mensajes=new List<string>();
 		public ReportDocument Reporte;
 		public string Texto="";
+		/// <summary>
+		/// The text with its line breaks and runs of spaces as one space, as the viewer wraps lines.
+		/// </summary>
+		public string Plano="";
 		public FormAlumnoInscrito Form;
 
 		public bool Suprimida(int seccion)
 		{
 			return Reporte.ReportDefinition.Sections[seccion].SectionFormat.EnableSuppress;
+		}
+
+		public bool SinRecibo
+		{
+			get { return Reporte.ReportDefinition.Sections["ReportFooterSection4"].SectionFormat.EnableSuppress; }
 		}
 	}
 
@@ -87,8 +96,10 @@ namespace Constancias_SIAE_AlumnoInscrito.Tests
 					listo=true;
 					c.Reporte=(ReportDocument)Visor(c).ReportSource;
 					c.Texto=c.Reporte.RenderText();
-					if (accion!=null) accion(c);
-					c.Form.Close();
+					c.Plano=System.Text.RegularExpressions.Regex.Replace(c.Texto, @"\s+", " ");
+					// Mono's timer does not tick again while a Tick handler runs, so the action
+					// (which may show message boxes) runs after this one returns.
+					c.Form.BeginInvoke((Action)(() => { if (accion!=null) accion(c); c.Form.Close(); }));
 				};
 			};
 			timer.Start();
