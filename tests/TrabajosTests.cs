@@ -32,6 +32,27 @@ namespace Constancias_SIAE_AlumnoInscrito.Tests
 		}
 
 		[Fact]
+		public void CursoDeInvierno()
+		{
+			// The winter course running on the server's date: an enrolled student's semester names it
+			// and its dates are the course's; without an enrolment in it the period stays S1.
+			Apoyo.ConDatos("UPDATE dbo.CiclosEscolares SET inicio_cursos = '2025-11-10' WHERE clave_ciclo_escolar = '2025-2026' AND periodo = 'IV'",
+				"UPDATE dbo.CiclosEscolares SET inicio_cursos = '2025-12-08' WHERE clave_ciclo_escolar = '2025-2026' AND periodo = 'IV'", () =>
+				{
+					string s1=Apoyo.Abre(new Opciones()).Plano;
+					Assert.Contains("Tercer Semestre de la carrera", s1);
+					Assert.Contains("del 11 de Agosto del 2025 al 05 de Diciembre del 2025", s1);
+					Apoyo.ConDatos("INSERT INTO dbo.AlumnosInscripciones VALUES (245001, 'ISC', 2017, 2024, '2025-2026', 'IV', 4001, 1, 1)",
+						"DELETE FROM dbo.AlumnosInscripciones WHERE periodo = 'IV'", () =>
+						{
+							string iv=Apoyo.Abre(new Opciones()).Plano;
+							Assert.Contains("Tercer Semestre (CURSO DE INVIERNO) de la carrera", iv);
+							Assert.Contains("del 10 de Noviembre del 2025 al 09 de Enero del 2026", iv);
+						});
+				});
+		}
+
+		[Fact]
 		public void CondicionAcademica()
 		{
 			Assert.Contains("Inscrito e Irregular en el", Apoyo.Abre(new Opciones { condicion=true, condicion_alumno="I" }).Plano);

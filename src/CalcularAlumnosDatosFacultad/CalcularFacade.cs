@@ -163,18 +163,9 @@ namespace CalcularAlumnosDatosFacultad
 			return (SqlParameter[])lista.ToArray(typeof(SqlParameter));
 		}
 
-		/// <summary>
-		/// Fill also runs the UPDATE and the INSERT, which return no rows.
-		/// </summary>
 		private DataTable ejecutaConsulta(string txt_consulta, params SqlParameter[] parametros)
 		{
-			DataTable tabla=new DataTable();
-			SqlDataAdapter adapter=new SqlDataAdapter(txt_consulta, CADENA_CONEXION);
-			adapter.SelectCommand.Parameters.AddRange(parametros);
-			adapter.Fill(tabla);
-			adapter.Dispose();
-
-			return tabla;
+			return CiclosEscolaresFacade.ejecutaConsulta(CADENA_CONEXION, txt_consulta, parametros);
 		}
 	};
 }

@@ -87,8 +87,16 @@ namespace Calcular_Ciclo_Periodo
 
 		private DataTable ejecutaConsulta(string txt_consulta, params SqlParameter[] parametros)
 		{
+			return ejecutaConsulta(CADENA_CONEXION, txt_consulta, parametros);
+		}
+
+		/// <summary>
+		/// Shared with CalcularFacade. Fill also runs an UPDATE or an INSERT, which return no rows.
+		/// </summary>
+		internal static DataTable ejecutaConsulta(string cadena_conexion, string txt_consulta, params SqlParameter[] parametros)
+		{
 			DataTable tabla=new DataTable();
-			SqlDataAdapter adapter=new SqlDataAdapter(txt_consulta, CADENA_CONEXION);
+			SqlDataAdapter adapter=new SqlDataAdapter(txt_consulta, cadena_conexion);
 			adapter.SelectCommand.Parameters.AddRange(parametros);
 			adapter.Fill(tabla);
 			adapter.Dispose();
