@@ -11,7 +11,7 @@ namespace CrystalDecisions.CrystalReports.Engine
 	internal static class Renderer
 	{
 		/// <summary>Text lines longer than this are wrapped at a space (column lines and query rows are not).</summary>
-		internal const int Width = 90;
+		internal const int Width = 100;
 
 		/// <summary>{@PARAMETER} or {column}, with an optional width: negative pads on the right, positive on the left.</summary>
 		static readonly Regex Field = new Regex(@"\{(@?\w+)(?:,(-?\d+))?\}");
