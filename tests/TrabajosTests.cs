@@ -219,7 +219,7 @@ namespace Constancias_SIAE_AlumnoInscrito.Tests
 				Corrida c=Apoyo.Abre(new Opciones { horario=true }, "R-555", x => { Apoyo.Pulsa(x, "buttonImprimir"); Apoyo.Pulsa(x, "buttonImprimir"); });
 
 				Assert.Equal(2, Directory.GetFiles(carpeta).Length);
-				Assert.Contains("JUAN PÉREZ GÓMEZ", File.ReadAllText(Directory.GetFiles(carpeta)[0]));
+				Assert.Contains("JUAN PÉREZ GÓMEZ", System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(Directory.GetFiles(carpeta)[0]), @"\s+", " "));
 				Assert.Contains("R-555", Assert.Single(c.Mensajes));
 				var fila=Assert.Single(Apoyo.Consulta("SELECT * FROM dbo.ConstanciasEmitidasPorAlumno").Rows.Cast<System.Data.DataRow>());
 				Assert.Equal("R-555", fila["numero_recibo"]);
