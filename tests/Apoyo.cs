@@ -95,7 +95,7 @@ namespace Constancias_SIAE_AlumnoInscrito.Tests
 				{
 					listo=true;
 					c.Reporte=(ReportDocument)Visor(c).ReportSource;
-					c.Texto=c.Reporte.RenderText();
+					c.Texto=Visor(c).ReportText;
 					c.Plano=System.Text.RegularExpressions.Regex.Replace(c.Texto, @"\s+", " ");
 					// Mono's timer does not tick again while a Tick handler runs, so the action
 					// (which may show message boxes) runs after this one returns.

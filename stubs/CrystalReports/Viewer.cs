@@ -33,8 +33,6 @@ namespace CrystalDecisions.Windows.Forms
 		internal readonly List<string> Pages = new List<string>();
 		/// <summary>The page shown, from 0.</summary>
 		internal int PageIndex;
-		/// <summary>The file the last PrintReport wrote, or null.</summary>
-		internal string LastPrintPath;
 
 		public CrystalReportViewer()
 		{
@@ -119,7 +117,6 @@ namespace CrystalDecisions.Windows.Forms
 			for (int n = 2; File.Exists(path); n++)
 				path = stem + "_" + n + ".txt";
 			File.WriteAllText(path, string.Join("\r\n\f", Pages) + "\r\n", Utf8);
-			LastPrintPath = path;
 		}
 
 		/// <summary>Asks for a file name and writes the report's text there.</summary>
