@@ -48,6 +48,8 @@ namespace CrystalDecisions.Windows.Forms
 				Font = new Font(FontFamily.GenericMonospace, 9f)
 			};
 			Controls.Add(box);
+			// The real viewer draws its pages inside a margin; the form's buttons (27 pixels high) lie over it.
+			Padding = new Padding(0, 27, 0, 0);
 		}
 
 		public int ActiveViewIndex { get; set; }
