@@ -267,14 +267,16 @@ namespace Constancias_SIAE_AlumnoInscrito
 		private DataTable ejecutaConsulta(string txt_consulta, params SqlParameter[] parametros)
 		{
 			DataTable tabla=new DataTable();
-			SqlConnection cnn=new SqlConnection(CADENA_CONEXION);
-			SqlCommand command=new SqlCommand(txt_consulta, cnn);
-			command.Parameters.AddRange(parametros);
-			cnn.Open();
-			SqlDataAdapter adapter=new SqlDataAdapter(command);
-			adapter.Fill(tabla);
-			cnn.Close();
-			adapter.Dispose();
+			using (SqlConnection cnn=new SqlConnection(CADENA_CONEXION))
+			using (SqlCommand command=new SqlCommand(txt_consulta, cnn))
+			{
+				command.Parameters.AddRange(parametros);
+				cnn.Open();
+				SqlDataAdapter adapter=new SqlDataAdapter(command);
+				adapter.Fill(tabla);
+				cnn.Close();
+				adapter.Dispose();
+			};
 
 			return tabla;
 		}
@@ -336,11 +338,14 @@ namespace Constancias_SIAE_AlumnoInscrito
 			{
 				return false;
 			}
+			else if (!reporte())
+			{
+				return false;
+			}
 			else
 			{
 				// The clock cover is hidden only once the report is built, and hiding it enables
 				// the buttons.
-				reporte();
 				pictureBoxReloj.Visible=false;
 				return true;
 			}
@@ -530,7 +535,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 			}
 		}
 
-		private void reporte()
+		private bool reporte()
 		{
 			try
 			{
@@ -726,10 +731,12 @@ namespace Constancias_SIAE_AlumnoInscrito
 
 				crystalReportViewerReporte.ReportSource=crystalReport;
 				crystalReportViewerReporte.Zoom(100);
+				return true;
 			}
 			catch (Exception ex)
 			{
-				string valor = ex.ToString();
+				MessageBox.Show("No se pudo generar la Constancia.\r\n\r\nDetalle técnico: " + ex.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return false;
 			}
 		}
 
@@ -1039,9 +1046,9 @@ namespace Constancias_SIAE_AlumnoInscrito
 			retorno=convierteNumeroEnteroALetras(Convert.ToDouble(tmpVal))+centavos;
 
 			if (retorno.Contains("DIECISEIS")) retorno=retorno.Replace("DIECISEIS", "DIECISÉIS");
-			else if (retorno.Contains("VEINTIDOS")) retorno=retorno.Replace("VEINTIDOS", "VEINTIDÓS");
-			else if (retorno.Contains("VEINTITRES")) retorno=retorno.Replace("VEINTITRES", "VEINTITRÉS");
-			else if (retorno.Contains("VEINTISEIS")) retorno=retorno.Replace("VEINTISEIS", "VEINTISÉIS");
+			if (retorno.Contains("VEINTIDOS")) retorno=retorno.Replace("VEINTIDOS", "VEINTIDÓS");
+			if (retorno.Contains("VEINTITRES")) retorno=retorno.Replace("VEINTITRES", "VEINTITRÉS");
+			if (retorno.Contains("VEINTISEIS")) retorno=retorno.Replace("VEINTISEIS", "VEINTISÉIS");
 
 			return retorno;
 		}
@@ -1737,7 +1744,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 					" GROUP BY " +
 					"     dbo.Estatus.nombre, dbo.Kardex.clave_ciclo_escolar, dbo.Kardex.periodo " +
 					" ORDER BY " +
-					"     dbo.Kardex.clave_ciclo_escolar DESC, dbo.Kardex.periodo DESC ";
+					"     dbo.Kardex.clave_ciclo_escolar DESC, REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(dbo.Kardex.periodo, 'AN', 'A'), 'S1', 'B'), 'IV', 'C'), 'S2', 'D'), 'VE', 'E') DESC ";
 				DataTable resultado=new DataTable();
 				consultaDatos(ref resultado, txt_consulta, new SqlParameter("@clave_carrera", CLAVE_CARRERA ?? ""));
 
@@ -1759,9 +1766,9 @@ namespace Constancias_SIAE_AlumnoInscrito
 						GENERO_AL_MISMO="al mismo";
 					};
 
-					// Rows are ordered by cycle key, then period, both descending as text. The
-					// last row is therefore the earliest period (entry) and the first row the
-					// latest (exit). Within one cycle key the text order is VE, S2, S1, IV, AN.
+					// Rows are ordered by cycle key, then period, both descending. The last row is
+					// therefore the earliest period (entry) and the first row the latest (exit).
+					// Within one cycle key the order is VE, S2, IV, S1, AN.
 					PERIODO_INGRESO=obtenDescripcionSemestre(resultado.Rows[resultado.Rows.Count-1]["periodo"].ToString(), resultado.Rows[resultado.Rows.Count-1]["clave_ciclo_escolar"].ToString());
 					PERIODO_EGRESO=obtenDescripcionSemestre(resultado.Rows[0]["periodo"].ToString(), resultado.Rows[0]["clave_ciclo_escolar"].ToString());
 				}
@@ -2112,7 +2119,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 				// Clears the " " defaults so each column starts with real data.
 				PER_MAT_CUR=TOT_MAT_CUR=APR_MAT_CUR=REP_MAT_CUR="";
 
-				// Periods are listed in the text order of cycle key, then period code.
+				// Periods are listed by cycle key, then period within the cycle (AN, S1, IV, S2, VE).
 				string txt_consulta=
 					" SELECT " +
 					"    TOP (100) PERCENT clave_ciclo_escolar, periodo " +
@@ -2123,7 +2130,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 					" GROUP BY " +
 					"    clave_ciclo_escolar, periodo " +
 					" ORDER BY " +
-					"    clave_ciclo_escolar, periodo ";
+					"    clave_ciclo_escolar, REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(periodo, 'AN', 'A'), 'S1', 'B'), 'IV', 'C'), 'S2', 'D'), 'VE', 'E') ";
 				DataTable semestres=new DataTable();
 				consultaDatos(ref semestres, txt_consulta);
 

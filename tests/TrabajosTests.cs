@@ -160,6 +160,18 @@ namespace Constancias_SIAE_AlumnoInscrito.Tests
 			Assert.Contains("del periodo agosto - diciembre del 2024 al periodo enero - junio del 2025", c.Plano);
 			Assert.Contains("Egresada", c.Texto);
 			Assert.Contains("12 de Agosto del 2024", c.Texto);
+
+			// A winter course in the entry cycle comes after its first semester, in the periods and in
+			// the summary of courses.
+			Opciones invierno=Opciones.ExAlumna();
+			invierno.resumen=true;
+			Apoyo.ConDatos("INSERT INTO dbo.Kardex VALUES (245002, 'ISC', 2017, 2024, '2024-2025', 'IV', 2004, 9.0, 'A')",
+				"DELETE FROM dbo.Kardex WHERE clave_unica = 245002 AND periodo = 'IV'", () =>
+				{
+					string plano=Apoyo.Abre(invierno).Plano;
+					Assert.Contains("del periodo agosto - diciembre del 2024 al periodo enero - junio del 2025", plano);
+					Assert.Contains("AGO - DIC 2024 3 3 0 INVIERNO 2024 1 1 0 ENE - JUN 2025", plano);
+				});
 		}
 
 		[Fact]
@@ -298,6 +310,21 @@ namespace Constancias_SIAE_AlumnoInscrito.Tests
 			desconocida.clave_unica=245099;
 			Cerrada(Apoyo.Abre(desconocida), "No se han encontrado los datos completos de la alumna");
 			Apoyo.Consulta("DELETE FROM dbo.AlumnosDatosFacultad WHERE clave_unica = 245099");
+
+			// A layout that can't be loaded is told, and the form closes.
+			string rpt=Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Constancia_AlumnoInscrito.rpt");
+			File.Move(rpt, rpt+".aparte");
+			try
+			{
+				bool mostrada=false;
+				Corrida sin_formato=Apoyo.Abre(new Opciones(), "R-100", x => mostrada=true);
+				Assert.False(mostrada);
+				Assert.StartsWith("No se pudo generar la Constancia.", Assert.Single(sin_formato.Mensajes));
+			}
+			finally
+			{
+				File.Move(rpt+".aparte", rpt);
+			};
 		}
 
 		static void Cerrada(Corrida c, string mensaje)
