@@ -1421,13 +1421,12 @@ namespace Constancias_SIAE_AlumnoInscrito
 						CLAVE_CICLO_ESCOLAR_ANT=datos_antes.Rows[0]["clave_ciclo_escolar"].ToString();
 						PERIODO_ANT=datos_antes.Rows[0]["periodo"].ToString();
 
-                        try
-                        {
-                            var cicloEscolar = this._ciclosEscolaresFacade.Crear(this.CLAVE_CICLO_ESCOLAR_ANT, this.PERIODO_ANT);
+						try
+						{
+							var cicloEscolar = this._ciclosEscolaresFacade.Crear(this.CLAVE_CICLO_ESCOLAR_ANT, this.PERIODO_ANT);
 
-                            var resultPromedio = this._calcularFacade.CalculaPromedioxPeriodo(CLAVE_UNICA, CLAVE_CARRERA, CLAVE_PLAN_ESTUDIOS, GENERACION, CLAVE_AREA_ESPECIALIZACION, cicloEscolar, false);
-                            var alumnoPromedios = this._calcularFacade.CalculaPromedioxPeriodo((long)Convert.ToInt32(CLAVE_UNICA), CLAVE_CARRERA, Convert.ToInt16(CLAVE_PLAN_ESTUDIOS), Convert.ToInt16(GENERACION), Convert.ToInt16(CLAVE_AREA_ESPECIALIZACION), cicloEscolar, false);
-                            PROMEDIO_ANTERIOR = alumnoPromedios.PromediosAlumno.General.Resultado.ToString();
+							var alumnoPromedios = this._calcularFacade.CalculaPromedioxPeriodo(CLAVE_UNICA, CLAVE_CARRERA, CLAVE_PLAN_ESTUDIOS, GENERACION, CLAVE_AREA_ESPECIALIZACION, cicloEscolar, false);
+							PROMEDIO_ANTERIOR = alumnoPromedios.PromediosAlumno.General.Resultado.ToString();
 						}
 						catch
 						{
@@ -1444,8 +1443,8 @@ namespace Constancias_SIAE_AlumnoInscrito
 				{
 					try
 					{
-                        var alumnoPromedios = this._calcularFacade.CalculaPromedioxPeriodo((long)Convert.ToInt32(CLAVE_UNICA), CLAVE_CARRERA, Convert.ToInt16(CLAVE_PLAN_ESTUDIOS), Convert.ToInt16(GENERACION), Convert.ToInt16(CLAVE_AREA_ESPECIALIZACION), this._cicloEscolar, false);
-                        PROMEDIO_ACTUAL = alumnoPromedios.PromediosAlumno.General.Resultado.ToString();
+						var alumnoPromedios = this._calcularFacade.CalculaPromedioxPeriodo(CLAVE_UNICA, CLAVE_CARRERA, CLAVE_PLAN_ESTUDIOS, GENERACION, CLAVE_AREA_ESPECIALIZACION, this._cicloEscolar, false);
+						PROMEDIO_ACTUAL = alumnoPromedios.PromediosAlumno.General.Resultado.ToString();
 					}
 					catch
 					{
