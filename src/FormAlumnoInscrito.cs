@@ -2187,15 +2187,10 @@ namespace Constancias_SIAE_AlumnoInscrito
 
 		private bool cargaDatos_Calificaciones()
 		{
-			string flag;
-
 			if (OPCION_CONSTANCIA.calificaciones=="TODAS POR PERIODO")
 			{
 				// In this mode all four cycle and period slots carry "%".
-				CLAVE_CICLO_ESCOLAR1_CAL=flag="%";
-				PERIODO1_CAL=flag=flag;
-				CLAVE_CICLO_ESCOLAR2_CAL=flag=flag;
-				PERIODO2_CAL=flag="%";
+				CLAVE_CICLO_ESCOLAR1_CAL=PERIODO1_CAL=CLAVE_CICLO_ESCOLAR2_CAL=PERIODO2_CAL="%";
 			}
 			else if (OPCION_CONSTANCIA.calificaciones=="COMPLETO ANTERIOR")
 			{
@@ -2238,7 +2233,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 				// insertaNumeroDeReciboDePago recognises this form by its '_'.
 				CLAVE_CICLO_ESCOLAR1_CAL=OPCION_CONSTANCIA.calificaciones.Substring(0,9);
 				PERIODO1_CAL=OPCION_CONSTANCIA.calificaciones.Substring(10);
-				CLAVE_CICLO_ESCOLAR2_CAL=PERIODO2_CAL=flag="~";
+				CLAVE_CICLO_ESCOLAR2_CAL=PERIODO2_CAL="~";
 			};
 
 			return true;
