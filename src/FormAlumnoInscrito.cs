@@ -250,8 +250,8 @@ namespace Constancias_SIAE_AlumnoInscrito
 			// The clock image is laid exactly over the viewer as a loading cover. Its
 			// VisibleChanged handler keeps the print and navigation buttons disabled while it
 			// shows.
-			pictureBoxReloj.Location=new Point(37, 69);
-			pictureBoxReloj.Size=new Size(870, 505);
+			pictureBoxReloj.Location=crystalReportViewerReporte.Location;
+			pictureBoxReloj.Size=crystalReportViewerReporte.Size;
 			pictureBoxReloj.Visible=true;
 			textBoxTUTULO.Text=OPCION_CONSTANCIA.inscrito ? "ALUMNO INSCRITO" : "EX ALUMNO";
 
