@@ -512,7 +512,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 					}
 				}
 			}
-			catch (System.Data.SqlClient.SqlException ex)
+			catch (SqlException ex)
 			{
 				MessageBox.Show(
 					"No se pudo validar el Kardex del alumno.\r\n\r\n" +
@@ -851,7 +851,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 			}
 			catch (Exception exception)
 			{
-				MessageBox.Show("No se han podido calcular los Datos Académicos del alumno.\r\n"+exception.Message.ToString(), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show("No se han podido calcular los Datos Académicos del alumno.\r\n"+exception.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				
 				return false;
 			};
@@ -964,7 +964,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 			}
 			else
 			{
-				larga="a los "+(n.ToCustomCardinal(Convert.ToInt32(fecha.Day)).Trim())+" días del mes de ";
+				larga="a los "+(n.ToCustomCardinal(fecha.Day).Trim())+" días del mes de ";
 			};
 
 			if (fecha.Month==01)
@@ -1016,7 +1016,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 				larga+="diciembre";
 			};
 
-			larga=larga+" del año "+(n.ToCustomCardinal(Convert.ToInt32(fecha.Year)).Trim());
+			larga=larga+" del año "+(n.ToCustomCardinal(fecha.Year).Trim());
 
 			return larga;
 		}
@@ -1043,7 +1043,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 				centavos=" CON "+tmpCent.ToString()+"/100";
 			};
 
-			retorno=convierteNumeroEnteroALetras(Convert.ToDouble(tmpVal))+centavos;
+			retorno=convierteNumeroEnteroALetras(tmpVal)+centavos;
 
 			if (retorno.Contains("DIECISEIS")) retorno=retorno.Replace("DIECISEIS", "DIECISÉIS");
 			if (retorno.Contains("VEINTIDOS")) retorno=retorno.Replace("VEINTIDOS", "VEINTIDÓS");
@@ -1324,7 +1324,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 				" FROM " +
 				"    dbo.CiclosEscolares " +
 				" WHERE " +
-				"    (periodo = 'S1') AND (clave_ciclo_escolar = '" + GENERACION + "-" + (Convert.ToInt32(GENERACION) + 1) +"') ";
+				"    (periodo = 'S1') AND (clave_ciclo_escolar = '" + GENERACION + "-" + (GENERACION + 1) +"') ";
 			DataTable datos_facultad=new DataTable();
 			consultaDatos(ref datos_facultad, txt_consulta_facultad);
 
@@ -2021,7 +2021,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 
 			Numalet n=new Numalet();
 			n.ApocoparUnoParteEntera=true;
-			return i.ToString() + " ("+n.ToCustomCardinal(Convert.ToInt32(i)).ToLower()+")";
+			return i.ToString() + " ("+n.ToCustomCardinal(i).ToLower()+")";
 		}
 
 		private string promedioCertificadoConLetra(string promedio)
