@@ -838,9 +838,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 			// Substring(5) the second. "2023-2024" with S1 gives "AGO - DIC 2023", and with S2
 			// gives "ENE - JUN 2024". An unknown period, including the " " default, returns ""
 			// before any Substring runs.
-			string descripcion=periodo=="S1" ? "AGO - DIC "+clave_cicloescolar.Substring(0, 4) : periodo=="IV" ? "INVIERNO "+clave_cicloescolar.Substring(0, 4) : periodo=="S2" ? "ENE - JUN "+clave_cicloescolar.Substring(5) : periodo=="VE" ? "VERANO "+clave_cicloescolar.Substring(5) : periodo=="AN" ? "AÑO "+clave_cicloescolar.Substring(0, 4) : "";
-			
-			return descripcion;
+			return periodo=="S1" ? "AGO - DIC "+clave_cicloescolar.Substring(0, 4) : periodo=="IV" ? "INVIERNO "+clave_cicloescolar.Substring(0, 4) : periodo=="S2" ? "ENE - JUN "+clave_cicloescolar.Substring(5) : periodo=="VE" ? "VERANO "+clave_cicloescolar.Substring(5) : periodo=="AN" ? "AÑO "+clave_cicloescolar.Substring(0, 4) : "";
 		}
 
         private bool calculaDatosFacultad()
@@ -1835,10 +1833,9 @@ namespace Constancias_SIAE_AlumnoInscrito
 			defineConsultas();
 
 			DataTable estatus=new DataTable();
-			string txt_consulta=TXT_SALDOS;
 			// These adapters bypass consultaDatos, so a query error leaves the build as an
 			// exception instead of looking like missing data.
-			SqlDataAdapter sqldataadapter=new SqlDataAdapter(txt_consulta, CADENA_CONEXION);
+			SqlDataAdapter sqldataadapter=new SqlDataAdapter(TXT_SALDOS, CADENA_CONEXION);
 			sqldataadapter.SelectCommand.Parameters.AddWithValue("@clave_carrera", CLAVE_CARRERA ?? "");
 			sqldataadapter.Fill(estatus);
 			
@@ -1853,23 +1850,21 @@ namespace Constancias_SIAE_AlumnoInscrito
 				MATERIAS_APROBADAS_CON_LETRA=materiasConLetra(MATERIAS_APROBADAS);
 				PROMEDIO_GENERAL=promedioCertificadoConLetra(estatus.Rows[0]["promedio_certificado"].ToString());
 
-                DataTable materias_obligatorias = new DataTable();
-                // "~" in the mandatory-subject query stands for the student's level cap (nivel <=
-                // semestre_actual).
-                TXT_MAT_OBLIG = TXT_MAT_OBLIG.Replace("~", semestre_actual);
-                string txt_consulta1 = TXT_MAT_OBLIG;
-                SqlDataAdapter sqldataadapter1 = new SqlDataAdapter(txt_consulta1, CADENA_CONEXION);
-                sqldataadapter1.SelectCommand.Parameters.AddWithValue("@clave_carrera", CLAVE_CARRERA ?? "");
-                sqldataadapter1.Fill(materias_obligatorias);
+				DataTable materias_obligatorias = new DataTable();
+				// "~" in the mandatory-subject query stands for the student's level cap (nivel <=
+				// semestre_actual).
+				TXT_MAT_OBLIG = TXT_MAT_OBLIG.Replace("~", semestre_actual);
+				SqlDataAdapter sqldataadapter1 = new SqlDataAdapter(TXT_MAT_OBLIG, CADENA_CONEXION);
+				sqldataadapter1.SelectCommand.Parameters.AddWithValue("@clave_carrera", CLAVE_CARRERA ?? "");
+				sqldataadapter1.Fill(materias_obligatorias);
 
-                // Subjects count as complete when no mandatory subject up to the current level
-                // remains unpassed and, checked only in that case, no failed optional subject
-                // remains unpassed.
-                if (materias_obligatorias.Rows.Count == 0)
+				// Subjects count as complete when no mandatory subject up to the current level
+				// remains unpassed and, checked only in that case, no failed optional subject
+				// remains unpassed.
+				if (materias_obligatorias.Rows.Count == 0)
 				{
 					DataTable materias_optativas=new DataTable();
-					string txt_consulta2=TXT_MAT_OPTA;
-					SqlDataAdapter sqldataadapter2=new SqlDataAdapter(txt_consulta2, CADENA_CONEXION);
+					SqlDataAdapter sqldataadapter2=new SqlDataAdapter(TXT_MAT_OPTA, CADENA_CONEXION);
 					sqldataadapter2.SelectCommand.Parameters.AddWithValue("@clave_carrera", CLAVE_CARRERA ?? "");
 					sqldataadapter2.Fill(materias_optativas);
 
@@ -2614,9 +2609,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 		{
 			// Same cycle-key layout as obtenDescPeriodo, but in lower case with "del". AN yields
 			// only the first year, e.g. "2019".
-			string dr=periodo=="S1" ? "agosto - diciembre del "+clave_ciclo_escolar.Substring(0,4) : periodo=="IV" ? "invierno del "+clave_ciclo_escolar.Substring(0,4) : periodo=="S2" ? "enero - junio del "+clave_ciclo_escolar.Substring(5) : periodo=="VE" ? "verano del "+clave_ciclo_escolar.Substring(5) : periodo=="AN" ? clave_ciclo_escolar.Substring(0,4) : "";
-
-			return dr;
+			return periodo=="S1" ? "agosto - diciembre del "+clave_ciclo_escolar.Substring(0,4) : periodo=="IV" ? "invierno del "+clave_ciclo_escolar.Substring(0,4) : periodo=="S2" ? "enero - junio del "+clave_ciclo_escolar.Substring(5) : periodo=="VE" ? "verano del "+clave_ciclo_escolar.Substring(5) : periodo=="AN" ? clave_ciclo_escolar.Substring(0,4) : "";
 		}
 
 		private void defineConsultas()
