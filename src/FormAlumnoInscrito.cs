@@ -1316,19 +1316,19 @@ namespace Constancias_SIAE_AlumnoInscrito
 		{
 			// The entry cycle key is built from the generation: 2019 gives "2019-2020", whose S1
 			// row supplies the entry date.
-			string txt_consulta_facultad=
+			string txt_consulta_ingreso=
 				" SELECT " +
 				"    CONVERT(VARCHAR, inicio_cursos, 103) AS inicio_cursos " +
 				" FROM " +
 				"    dbo.CiclosEscolares " +
 				" WHERE " +
 				"    (periodo = 'S1') AND (clave_ciclo_escolar = '" + GENERACION + "-" + (GENERACION + 1) +"') ";
-			DataTable datos_facultad=new DataTable();
-			consultaDatos(ref datos_facultad, txt_consulta_facultad);
+			DataTable datos_ingreso=new DataTable();
+			consultaDatos(ref datos_ingreso, txt_consulta_ingreso);
 
-			if (datos_facultad.Rows.Count>0)
+			if (datos_ingreso.Rows.Count>0)
 			{
-				FECHA_INGRESO=formateaFecha_Media(datos_facultad.Rows[0]["inicio_cursos"].ToString().Trim());
+				FECHA_INGRESO=formateaFecha_Media(datos_ingreso.Rows[0]["inicio_cursos"].ToString().Trim());
 			}
 			else
 			{
@@ -1585,7 +1585,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 
 			// Only appointments whose start and end dates enclose today's server date are
 			// returned, compared as yyyy/mm/dd text.
-			string txt_consulta4=
+			string txt_consulta_autoridades=
 				" SELECT " +
 				"    dbo.AutoridadesCargos.id_autoridad_cargo, dbo.AutoridadesCargos.nombre_autoridad_cargo, dbo.AutoridadesXCargos.rpe_profesor, " +
 				"           dbo.Profesores.nombre + ' ' + dbo.Profesores.apellido_paterno + ' ' + dbo.Profesores.apellido_materno AS nombre, dbo.Profesores.abreviatura, " +
@@ -1598,11 +1598,11 @@ namespace Constancias_SIAE_AlumnoInscrito
 				"    (CONVERT(VARCHAR, dbo.AutoridadesXCargos.fecha_inicio, 111) <= CONVERT(VARCHAR, GETDATE(), 111)) AND (CONVERT(VARCHAR, " +
 				"           dbo.AutoridadesXCargos.fecha_termino, 111) >= CONVERT(VARCHAR, GETDATE(), 111)) AND (dbo.AutoridadesCargos.id_autoridad_cargo = " + clave + " OR " +
 				"           dbo.AutoridadesCargos.id_autoridad_cargo = " + clave1 + ") ";
-			DataTable resultado4=new DataTable();
-			consultaDatos(ref resultado4, txt_consulta4);
+			DataTable autoridades=new DataTable();
+			consultaDatos(ref autoridades, txt_consulta_autoridades);
 
 			// The id is numeric, so the DataTable.Select filter writes it unquoted.
-			DataRow[] datos=resultado4.Select("id_autoridad_cargo = "+clave+" ");
+			DataRow[] datos=autoridades.Select("id_autoridad_cargo = "+clave+" ");
 			if (datos.Length!=0)
 			{
 				CARGO_AUTORIDAD1=datos[0]["nombre_autoridad_cargo"].ToString().Trim().ToUpper();
@@ -1634,7 +1634,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 
 			if (clave1!="0")
 			{
-				DataRow[] datos2=resultado4.Select("id_autoridad_cargo = "+clave1);
+				DataRow[] datos2=autoridades.Select("id_autoridad_cargo = "+clave1);
 				if (datos2.Length!=0)
 				{
 					CARGO_AUTORIDAD2=datos2[0]["nombre_autoridad_cargo"].ToString().Trim().ToUpper();
@@ -1667,19 +1667,19 @@ namespace Constancias_SIAE_AlumnoInscrito
 			// certificates; otherwise this block is skipped.
 			if (OPCION_CONSTANCIA.inscrito || OPCION_CONSTANCIA.calificaciones=="COMO CERTIFICADO")
 			{
-				string txt_consulta2=
+				string txt_consulta_datos=
 					" SELECT " +
 					"     semestre_actual, materias_aprobadas " +
 					" FROM         dbo.AlumnosDatosFacultad " +
 					" WHERE     (clave_unica = "+CLAVE_UNICA.ToString()+") AND (clave_carrera = @clave_carrera) AND (clave_plan_estudios = "+CLAVE_PLAN_ESTUDIOS.ToString()+") AND (generacion = "+GENERACION.ToString()+") ";
-				DataTable estatus2=new DataTable();
-				consultaDatos(ref estatus2, txt_consulta2, new SqlParameter("@clave_carrera", CLAVE_CARRERA ?? ""));
+				DataTable datos_alumno=new DataTable();
+				consultaDatos(ref datos_alumno, txt_consulta_datos, new SqlParameter("@clave_carrera", CLAVE_CARRERA ?? ""));
 
-				if (estatus2.Rows.Count>0)
+				if (datos_alumno.Rows.Count>0)
 				{
 					// A null or non-numeric semestre_actual throws here. Zero or less only shows a
 					// warning and the build continues; 0 is printed as "Semestre Curso Básico".
-					int semestre_actual=Convert.ToInt32(estatus2.Rows[0]["semestre_actual"].ToString());
+					int semestre_actual=Convert.ToInt32(datos_alumno.Rows[0]["semestre_actual"].ToString());
 					if (!(semestre_actual>0))
 					{
 						MessageBox.Show("No se ha podido determinar si el cálculo del SEMESTRE ACTUAL del alumno es correcto. Favor de revisar.", "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1691,7 +1691,7 @@ namespace Constancias_SIAE_AlumnoInscrito
 					};
 					if (OPCION_CONSTANCIA.calificaciones=="COMO CERTIFICADO")
 					{
-						MATERIAS_APROBADAS=estatus2.Rows[0]["materias_aprobadas"].ToString();
+						MATERIAS_APROBADAS=datos_alumno.Rows[0]["materias_aprobadas"].ToString();
 					};
 				}
 				else
@@ -1712,16 +1712,16 @@ namespace Constancias_SIAE_AlumnoInscrito
 			}
 			else if (OPCION_CONSTANCIA.promedio_general)
 			{
-				string txt_consulta3=
+				string txt_consulta_promedio=
 					" SELECT promedio " +
 					" FROM dbo.AlumnosDatosFacultad " +
 					" WHERE (clave_unica = "+CLAVE_UNICA.ToString()+") AND (clave_carrera = @clave_carrera) AND (clave_plan_estudios = "+CLAVE_PLAN_ESTUDIOS.ToString()+") AND (generacion = "+GENERACION.ToString()+") ";
-				DataTable estatus3=new DataTable();
-				consultaDatos(ref estatus3, txt_consulta3, new SqlParameter("@clave_carrera", CLAVE_CARRERA ?? ""));
+				DataTable datos_promedio=new DataTable();
+				consultaDatos(ref datos_promedio, txt_consulta_promedio, new SqlParameter("@clave_carrera", CLAVE_CARRERA ?? ""));
 
-				if (estatus3.Rows.Count>0)
+				if (datos_promedio.Rows.Count>0)
 				{
-					PROMEDIO_GENERAL = formateaPromedio(estatus3.Rows[0]["promedio"].ToString());
+					PROMEDIO_GENERAL = formateaPromedio(datos_promedio.Rows[0]["promedio"].ToString());
 				};
 			};
 
@@ -1782,21 +1782,21 @@ namespace Constancias_SIAE_AlumnoInscrito
 				cargaDatosComplementariosCertificado();
 				cargaMinimaAprobatoriaCertificado();
 
-				string txt_consulta7=
+				string txt_consulta_plan=
 					" SELECT " +
 					"    TOP (1) clave_plan_estudios " +
 					" FROM         PlanesEstudios " +
 					" WHERE        (clave_carrera = @clave_carrera) " +
 					" ORDER BY " +
 					"    clave_plan_estudios DESC ";
-				DataTable resultado7=new DataTable();
-				consultaDatos(ref resultado7, txt_consulta7, new SqlParameter("@clave_carrera", CLAVE_CARRERA ?? ""));
+				DataTable plan_actual=new DataTable();
+				consultaDatos(ref plan_actual, txt_consulta_plan, new SqlParameter("@clave_carrera", CLAVE_CARRERA ?? ""));
 
-				if (resultado7.Rows.Count>0)
+				if (plan_actual.Rows.Count>0)
 				{
 					// Prints "Vigente" when the student's plan is the career's highest plan key;
 					// otherwise prints the plan number itself. The two are compared as text.
-					if (resultado7.Rows[0]["clave_plan_estudios"].ToString()==CLAVE_PLAN_ESTUDIOS.ToString())
+					if (plan_actual.Rows[0]["clave_plan_estudios"].ToString()==CLAVE_PLAN_ESTUDIOS.ToString())
 					{
 						PLAN_EST_CERT="Vigente";
 					}
